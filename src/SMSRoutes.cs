@@ -1,0 +1,6 @@
+namespace SMSPanel.Common.Enums
+{
+    public enum SMSRoutes
+    {
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.ServiceModel;
+using System.Web;
+using System.Web.Hosting;
+using Xunit;
+
+namespace SMSPanel.WebServiceQueue.Tests
+{
+    [ServiceContract]
+    public interface IClientIpService
+    {
+        [OperationContract]
+        string GetClientIp();
+    }
+
+    public class ClientIpService : IClientIpService
+    {
+        public string GetClientIp() => WebServiceHelper.GetClientIp();
+    }
+
+    public class RemoteWorkerRequest : SimpleWorkerRequest
+    {
+        public RemoteWorkerRequest() : base("/", AppDomain.CurrentDomain.BaseDirectory, "", "", TextWriter.Null) { }
+
+        public override string GetRemoteAddress() => "192.0.2.7";
+    }
+
+    public class WebServiceHelperTests
+    {
+        [Fact]
+        public void GetClientIpReadsWcfThenAspNetElseEmpty()
+        {
+            // Mono's WCF leaves a completed TransactionScope and System.Web swaps the config system,
+            // so this runs in a domain of its own.
+            var domain = AppDomain.CreateDomain("GetClientIp", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.DoCallBack(GetClientIpBranches);
+            Assert.Equal(new[] { "127.0.0.1", "192.0.2.7", "" }, (string[])domain.GetData("ips"));
+            AppDomain.Unload(domain);
+        }
+
+        private static void GetClientIpBranches()
+        {
+            string wcf;
+            var address = new Uri("http://127.0.0.1:18080/");
+            using (var host = new ServiceHost(typeof(ClientIpService), address))
+            {
+                host.AddServiceEndpoint(typeof(IClientIpService), new BasicHttpBinding(), "");
+                host.Open();
+                var factory = new ChannelFactory<IClientIpService>(new BasicHttpBinding(), new EndpointAddress(address));
+                wcf = factory.CreateChannel().GetClientIp();
+                factory.Close();
+            }
+
+            HttpContext.Current = new HttpContext(new RemoteWorkerRequest());
+            var aspNet = WebServiceHelper.GetClientIp();
+            HttpContext.Current = null;
+            AppDomain.CurrentDomain.SetData("ips", new[] { wcf, aspNet, WebServiceHelper.GetClientIp() });
+        }
+    }
+}
