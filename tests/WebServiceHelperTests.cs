@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.ServiceModel;
 using System.Web;
@@ -56,6 +57,35 @@ namespace SMSPanel.WebServiceQueue.Tests
             var aspNet = WebServiceHelper.GetClientIp();
             HttpContext.Current = null;
             AppDomain.CurrentDomain.SetData("ips", new[] { wcf, aspNet, WebServiceHelper.GetClientIp() });
+        }
+
+        [Fact]
+        public void LogCallsTheProcedureWithEveryValueOrNull()
+        {
+            var table = Path.GetTempFileName();
+            var stub = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/sqlserver.py");
+            var start = new ProcessStartInfo("python3", $"\"{stub}\" 14330 \"{table}\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            var id = Guid.NewGuid();
+            using (var server = Process.Start(start))
+            {
+                server.StandardOutput.ReadLine();
+                try
+                {
+                    WebServiceHelper.Log("user", "Send", 42, "192.0.2.7", "sent", id);
+                    WebServiceHelper.Log("user", "Send", 7, null);
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
+
+            var call = "{\"proc\": \"dbo.uspWebServiceLog_Insert_New\", \"params\": {\"@username\": \"user\", \"@methodName\": \"Send\", \"@duration\": ";
+            Assert.Equal(new[]
+            {
+                call + "42, \"@ip\": \"192.0.2.7\", \"@globalUniqueId\": \"" + id + "\", \"@description\": \"sent\"}}",
+                call + "7, \"@ip\": null, \"@globalUniqueId\": null, \"@description\": null}}"
+            }, File.ReadAllLines(table));
         }
     }
 }
