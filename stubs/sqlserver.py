@@ -32,14 +32,11 @@ def rpc(data):
         kind = data[pos + 1]
         if kind == 0xE7:
             size = struct.unpack_from('<H', data, pos + 9)[0]
-            pos += 11
-            value = None if size == 0xFFFF else text(data, pos, size // 2)[0]
+            value, pos = (None, pos + 11) if size == 0xFFFF else text(data, pos + 11, size // 2)
         else:
             size = data[pos + 3]
-            pos += 4
-            raw = data[pos:pos + size]
+            raw, pos = data[pos + 4:pos + 4 + size], pos + 4 + size
             value = None if not size else str(uuid.UUID(bytes_le=raw)) if kind == 0x24 else int.from_bytes(raw, 'little', signed=True)
-        pos += 0 if value is None else size
         params[name] = value
     with lock, open(sys.argv[2], 'a') as table:
         table.write(json.dumps({'proc': proc, 'params': params}) + '\n')
