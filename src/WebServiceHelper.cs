@@ -38,7 +38,7 @@ namespace SMSPanel.WebServiceQueue
                     var globalUniqueIdParameter = new SqlParameter
                     {
                         ParameterName = "globalUniqueId",
-                        Value = globalUniqueId.HasValue ? (object)globalUniqueId.GetValueOrDefault() : DBNull.Value,
+                        Value = globalUniqueId.HasValue ? (object)globalUniqueId.Value : DBNull.Value,
                         SqlDbType = SqlDbType.UniqueIdentifier
                     };
                     var descriptionParameter = new SqlParameter { ParameterName = "description", Value = description ?? (object)DBNull.Value };
