@@ -69,7 +69,7 @@ namespace SMSPanel.WebServiceQueue
                 // GetIp is an extension from SMSPanel.Common and may return null here, unlike the
                 // other branches.
                 if (HttpContext.Current != null)
-                    return HttpContext.Current?.Request.GetIp();
+                    return HttpContext.Current.Request.GetIp();
 
                 return string.Empty;
             }
